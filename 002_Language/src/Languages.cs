@@ -233,7 +233,7 @@ namespace Language {
 
         public static int InitLanguages() {
             int pos = 0;
-            string s = fileIni + @"\Languages.ini";
+            string s = fileIni;
             // Settings lines have the form "II CC English/Native:Translator". II is a two-digit
             // id, CC is the language code, and the names start at column 6. For example, "01 EN
             // English/English:x" gives id 1, code "EN", both names "English" and translator "x".
