@@ -89,13 +89,13 @@ namespace Tests
             timer.Start();
         }
 
-        private void AssertReady()
+        // Start and the minutes box are enabled while no timer runs, Stop and Cancel while one does.
+        private void AssertRunning(bool running)
         {
-            Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
-            Assert.True(Field<Button>("btnStart").Enabled);
-            Assert.True(Field<NumericUpDown>("numMinutes").Enabled);
-            Assert.False(Field<Button>("btnStop").Enabled);
-            Assert.False(Field<Button>("btnCancel").Enabled);
+            Assert.Equal(!running, Field<Button>("btnStart").Enabled);
+            Assert.Equal(!running, Field<NumericUpDown>("numMinutes").Enabled);
+            Assert.Equal(running, Field<Button>("btnStop").Enabled);
+            Assert.Equal(running, Field<Button>("btnCancel").Enabled);
         }
 
         [Fact]
@@ -105,10 +105,7 @@ namespace Tests
 
             Assert.Equal(new[] { "/s /t 600" }, Logged(1));
             Assert.Equal("Shutdown scheduled in 10 minute(s)", Field<Label>("lblStatus").Text);
-            Assert.False(Field<Button>("btnStart").Enabled);
-            Assert.False(Field<NumericUpDown>("numMinutes").Enabled);
-            Assert.True(Field<Button>("btnStop").Enabled);
-            Assert.True(Field<Button>("btnCancel").Enabled);
+            AssertRunning(true);
         }
 
         [Fact]
@@ -135,7 +132,8 @@ namespace Tests
             Click("btnStart");
             Click("btnStop");
 
-            AssertReady();
+            Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
+            AssertRunning(false);
             Assert.Equal(new[] { "/s /t 600" }, Logged(2));
         }
 
@@ -147,7 +145,8 @@ namespace Tests
             Click("btnCancel");
 
             Assert.Equal("Cancelled", answeredCaption);
-            AssertReady();
+            Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
+            AssertRunning(false);
             Assert.Equal(new[] { "/s /t 600", "/a" }, Logged(2));
         }
 
