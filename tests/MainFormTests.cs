@@ -134,7 +134,7 @@ namespace Tests
 
             Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
             AssertRunning(false);
-            Assert.Equal(new[] { "/s /t 600" }, Logged(2));
+            Assert.Equal(new[] { "/s /t 600" }, Logged(1));
         }
 
         [Fact]
@@ -162,7 +162,7 @@ namespace Tests
 
             Assert.Equal("Timer Running", answeredCaption);
             Assert.Equal(closes, form.IsDisposed);
-            Assert.Equal(logged, Logged(logged.Length + 1));
+            Assert.Equal(logged, Logged(logged.Length));
         }
     }
 }
