@@ -17,6 +17,7 @@ namespace Tests
         private readonly string log = Path.GetTempFileName();
         private readonly MainForm form;
         private string answeredCaption;
+        private System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer();
 
         static MainFormTests()
         {
@@ -37,8 +38,10 @@ namespace Tests
         public void Dispose()
         {
             Field<System.Windows.Forms.Timer>("countdownTimer").Stop();
+            answering.Stop();
             form.Dispose();
             File.Delete(log);
+            File.Delete(log + ".pending");
         }
 
         private T Field<T>(string name)
@@ -74,7 +77,7 @@ namespace Tests
         // Answers the next message box, which is modal, from a timer that ticks inside its loop.
         private void Answer(DialogResult result)
         {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            System.Windows.Forms.Timer timer = answering = new System.Windows.Forms.Timer();
             timer.Interval = 200;
             timer.Tick += (sender, e) =>
             {
@@ -135,6 +138,16 @@ namespace Tests
             Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
             AssertRunning(false);
             Assert.Equal(new[] { "/s /t 600" }, Logged(1));
+
+            // The command refuses a new schedule while that one is pending: no countdown starts.
+            Field<NumericUpDown>("numMinutes").Value = 5;
+            Answer(DialogResult.OK);
+            Click("btnStart");
+
+            Assert.Equal("Error", answeredCaption);
+            Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
+            AssertRunning(false);
+            Assert.Equal(new[] { "/s /t 600", "/s /t 300" }, Logged(2));
         }
 
         [Fact]
@@ -148,15 +161,24 @@ namespace Tests
             Assert.Equal("Timer stopped", Field<Label>("lblStatus").Text);
             AssertRunning(false);
             Assert.Equal(new[] { "/s /t 600", "/a" }, Logged(2));
+
+            // Nothing is pending any more, so closing asks nothing.
+            Answer(DialogResult.Cancel);
+            form.Close();
+            Assert.True(form.IsDisposed);
+            Assert.Equal("Cancelled", answeredCaption);
         }
 
         [Theory]
-        [InlineData(DialogResult.Cancel, false, new[] { "/s /t 600" })]
-        [InlineData(DialogResult.Yes, true, new[] { "/s /t 600", "/a" })]
-        [InlineData(DialogResult.No, true, new[] { "/s /t 600" })]
-        public void ClosingWhileTheTimerRunsAsksFirst(DialogResult answer, bool closes, string[] logged)
+        [InlineData(false, DialogResult.Cancel, false, new[] { "/s /t 600" })]
+        [InlineData(false, DialogResult.Yes, true, new[] { "/s /t 600", "/a" })]
+        [InlineData(false, DialogResult.No, true, new[] { "/s /t 600" })]
+        [InlineData(true, DialogResult.Yes, true, new[] { "/s /t 600", "/a" })]
+        public void ClosingWhileAShutdownIsPendingAsksFirst(bool stopped, DialogResult answer, bool closes, string[] logged)
         {
             Click("btnStart");
+            if (stopped)
+                Click("btnStop");
             Answer(answer);
             form.Close();
 

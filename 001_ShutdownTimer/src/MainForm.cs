@@ -154,8 +154,12 @@ namespace ShutdownTimer
             try
             {
                 // The OS runs its own countdown from this argument, so the shutdown happens
-                // whether or not this form's timer keeps ticking.
-                Process.Start("shutdown", "/s /t " + remainingSeconds.ToString());
+                // whether or not this form's timer keeps ticking. It refuses a new one while one
+                // is still pending, as after Stop; the form then reports the error instead.
+                Process shutdown = Process.Start("shutdown", "/s /t " + remainingSeconds.ToString());
+                shutdown.WaitForExit();
+                if (shutdown.ExitCode != 0)
+                    throw new Exception("shutdown exited with code " + shutdown.ExitCode);
                 
                 isRunning = true;
                 // Maximum is set before Value, because a Value above Maximum throws.
@@ -191,6 +195,7 @@ namespace ShutdownTimer
                 // The form is reset only after the abort process has started; if starting it
                 // throws, the form keeps its running state.
                 Process.Start("shutdown", "/a");
+                isRunning = false;
                 StopTimer();
                 MessageBox.Show("Shutdown cancelled successfully!", "Cancelled", 
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -204,7 +209,6 @@ namespace ShutdownTimer
 
         private void StopTimer()
         {
-            isRunning = false;
             countdownTimer.Stop();
             
             btnStart.Enabled = true;
