@@ -233,14 +233,13 @@ namespace Language {
 
         public static int InitLanguages() {
             int pos = 0;
-            string s = fileIni;
             // Settings lines have the form "II CC English/Native:Translator". II is a two-digit
             // id, CC is the language code, and the names start at column 6. For example, "01 EN
             // English/English:x" gives id 1, code "EN", both names "English" and translator "x".
             string c, e, f, t;
             bool exist;
 
-            exist = File.Exists(s);
+            exist = File.Exists(fileIni);
             for (int i = 0; i < lang.Length; i++) {
                 lang[i].id = i;
                 lang[i].code = "";
@@ -249,7 +248,7 @@ namespace Language {
                 lang[i].translator = "";
             }
             if (exist) {
-                fsi = new FileStream(s, FileMode.Open);
+                fsi = new FileStream(fileIni, FileMode.Open);
                 sri = new StreamReader(fsi);
                 pos = 0;
                 // pos counts only the lines that parse, so lang is filled densely from index 0. A
