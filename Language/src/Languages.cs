@@ -256,13 +256,13 @@ namespace Language {
                 while (sri.Peek() != -1) {
                     string s1 = sri.ReadLine();
                     string r1;
-                    int id;
+                    int index;
                     string tekst;
                     // Anything after ';' is a comment. A line that is empty after this cut is
                     // ignored.
-                    id = s1.IndexOf(';');
-                    if (id >= 0) {
-                        r1 = s1.Substring(0, id);
+                    index = s1.IndexOf(';');
+                    if (index >= 0) {
+                        r1 = s1.Substring(0, index);
                     } else {
                         r1 = s1;
                     }
@@ -277,14 +277,14 @@ namespace Language {
                             // LanguageNumber returns the slot.
                             lang[pos].id = int.Parse(c);
                             lang[pos].code = t;
-                            id = r1.IndexOf(@"/");
-                            e = r1.Substring(0, id);
+                            index = r1.IndexOf(@"/");
+                            e = r1.Substring(0, index);
                             lang[pos].englishName = e;
-                            r1 = r1.Substring(++id);
-                            id = r1.IndexOf(":");
-                            f = r1.Substring(0, id);
+                            r1 = r1.Substring(++index);
+                            index = r1.IndexOf(":");
+                            f = r1.Substring(0, index);
                             lang[pos].nativeName = f;
-                            tekst = r1.Substring(++id);
+                            tekst = r1.Substring(++index);
                             lang[pos].translator = tekst;
                             pos++;
                         } catch {
@@ -337,9 +337,9 @@ namespace Language {
                     string t;
 
                     l = src.ReadLine();
-                    int id = l.IndexOf(';');
-                    if (id >= 0) {
-                        r = l.Substring(0, id);
+                    int index = l.IndexOf(';');
+                    if (index >= 0) {
+                        r = l.Substring(0, index);
                     } else {
                         r = l;
                     }
